@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
+using FileMonitor;
 
 namespace Configurator
 {
@@ -81,7 +82,7 @@ namespace Configurator
             // LoadConfig then returns a new Config.
             if (oConfig.ListFile != null && oConfig.ListFile.ViewedFile != null)
             {
-                foreach (Configurator.ViewedFile oFile in oConfig.ListFile.ViewedFile)
+                foreach (FileMonitor.ViewedFile oFile in oConfig.ListFile.ViewedFile)
                 {
                     // A path listed twice in the file keeps only its first entry, and the later
                     // entry's search strings are dropped. The check also keeps dEncodings.Add from
@@ -289,8 +290,8 @@ namespace Configurator
             }
             else
             {
-                // With empty search text IsAddMode is already false, but the fields stay enabled
-                // and the buttons keep their add labels. The next click then starts a fresh add.
+                // An empty search string is refused and the dialog stays in add mode.
+                IsAddMode = string.IsNullOrEmpty(tbSearchString.Text);
                 if (!string.IsNullOrEmpty(tbSearchString.Text))
                 {
                     btnRemoveFilter.Text = "Remove";
@@ -431,10 +432,10 @@ namespace Configurator
         private void btnApply_Click(object sender, EventArgs e)
         {
             oConfig.ListFile = new ViewedFiles();
-            oConfig.ListFile.ViewedFile = new List<Configurator.ViewedFile>();
+            oConfig.ListFile.ViewedFile = new List<FileMonitor.ViewedFile>();
             foreach (string sPath in dFiles.Keys)
             {
-                Configurator.ViewedFile oFile = new Configurator.ViewedFile();
+                FileMonitor.ViewedFile oFile = new FileMonitor.ViewedFile();
                 oFile.PathToFile = sPath;
                 string sEncoding;
                 oFile.EncodingName = dEncodings.TryGetValue(sPath, out sEncoding) ? sEncoding : System.Text.Encoding.UTF8.HeaderName;

@@ -124,8 +124,8 @@ namespace FileMonitor
         }
         
         /// <summary>
-        /// Must run before SendMessage, SaveOffset and SendAdminMail, since those use SupportInfo,
-        /// which is set only here.
+        /// Must run before SendMessage and SaveOffset, since those use SupportInfo, which is set
+        /// only here.
         /// </summary>
         public void Initialize( ) //Инициализация файлов
         {
@@ -262,7 +262,11 @@ namespace FileMonitor
 				ServiceMessage = string.Empty;
 			}
 			
-			Message += SupportInfo.GetMessage();
+			// SupportInfo and Collector are still null when the start is refused before Initialize.
+			if (SupportInfo != null)
+			{
+				Message += SupportInfo.GetMessage();
+			}
 			
 			if (!String.IsNullOrEmpty(Message))
 			{
@@ -274,7 +278,7 @@ namespace FileMonitor
                 Message += ListFile.ViewedFile[i].GetServiceMessage();
             }
             
-            for (int i = 0; i < Collector.Length; i++)
+            for (int i = 0; Collector != null && i < Collector.Length; i++)
             {
                 Message += Collector[i].GetServiceMessage();
             }

@@ -57,7 +57,7 @@ namespace FileMonitor
         {
 			WriteLog("Service started");
 			Settings = Config.LoadConfig();
-			// On a failed start Settings stays null, so the OnStop that follows skips sending and
+			// On a failed start Settings is null, so the OnStop that follows skips sending and
 			// saving offsets.
 			if (Settings == null)
             {
@@ -69,6 +69,7 @@ namespace FileMonitor
 			if (Settings.TimeIntervalBeetwenSendMessage == 0)
 			{
 				Settings.SendAdminMail("Service not started", "Don't set time interval beetwen sending message\n");
+				Settings = null;
 				WriteLog("Not set time between sending of messages");
 				Stop();
 				return;
