@@ -154,7 +154,7 @@ namespace Tests
             Assert.Equal(new[] { @"\logs\b.log|windows-1251" },
                 config.Collector[0].InputFiles.Select(f => f.PathToFile + "|" + f.EncodingName));
             Assert.Equal(new[] { @"\logs\c.log" }, config.Collector[1].InputFiles.Select(f => f.PathToFile));
-            Assert.Empty(config.Collector[2].InputFiles ?? new System.Collections.Generic.List<SourceFile>());
+            Assert.Empty(config.Collector[2].InputFiles);
             Assert.Equal(new[] { "ERROR", "FATAL" }, Values(config.ListFile.ViewedFile[0]));
             Assert.Equal(2, config.ListFile.ViewedFile.Count);
             Assert.Equal(90, config.TimeIntervalBeetwenSendMessage);
