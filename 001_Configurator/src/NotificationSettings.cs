@@ -292,7 +292,7 @@ namespace Configurator
             {
                 // An empty search string is refused and the dialog stays in add mode.
                 IsAddMode = string.IsNullOrEmpty(tbSearchString.Text);
-                if (!string.IsNullOrEmpty(tbSearchString.Text))
+                if (!IsAddMode)
                 {
                     btnRemoveFilter.Text = "Remove";
                     btnAddFilter.Text = "Create Filter";
