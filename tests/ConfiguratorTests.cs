@@ -167,16 +167,37 @@ namespace Tests
             using (Main main = new Main())
             {
                 main.Show();
-                Assert.IsType<NotificationSettings>(OpenedBy(main, "btnNotificationSettings"));
-                Assert.IsType<MergeSettings>(OpenedBy(main, "btnMergeSettings"));
+                Assert.IsType<NotificationSettings>(OpenedBy(main, () => Click(main, "btnNotificationSettings")));
+                Assert.IsType<MergeSettings>(OpenedBy(main, () => Click(main, "btnMergeSettings")));
             }
         }
 
+        [Fact]
+        public void AnUnreadableConfigIsReportedAndNotOverwritten()
+        {
+            File.WriteAllText("Config.xml", "<UserSettings><Files>");
+            Form notification = null;
+            Form merge = null;
+
+            Assert.NotNull(OpenedBy(null, () => notification = new NotificationSettings()));
+            Assert.NotNull(OpenedBy(null, () => merge = new MergeSettings()));
+            foreach (Form form in new[] { notification, merge })
+            {
+                using (form)
+                {
+                    form.Show();
+                    Click(form, "btnApply");
+                }
+            }
+
+            Assert.Equal("<UserSettings><Files>", File.ReadAllText("Config.xml"));
+        }
+
         /// <summary>
-        /// Clicks the button and closes, from a timer, the dialog that it opens, so that its
+        /// Runs the action and closes, from a timer, the window that it opens, so that its
         /// ShowDialog returns.
         /// </summary>
-        private static Form OpenedBy(Form main, string button)
+        private static Form OpenedBy(Form main, Action open)
         {
             Form opened = null;
             using (Timer timer = new Timer())
@@ -192,7 +213,7 @@ namespace Tests
                     }
                 };
                 timer.Start();
-                Click(main, button);
+                open();
             }
             return opened;
         }

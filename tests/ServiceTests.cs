@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using FileMonitor;
 using Xunit;
 
@@ -78,7 +79,10 @@ namespace Tests
             File.WriteAllText("app.log", "start\r\nERROR disk full\r\nall good\r\nWARN low memory\r\nERROR net down\r\n");
             int seen = smtp.Messages.Length;
 
-            StartAndStop();
+            FileMonitorService service = new FileMonitorService();
+            service.StartService();
+            File.Open("app.log", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+            service.Stop();
 
             string[] mails = smtp.WaitFor(seen, 4);
             string errors = mails.Single(m => m.Contains("To: ops@localhost"));
@@ -90,6 +94,31 @@ namespace Tests
             string warnings = mails.Single(m => m.Contains("To: dev@localhost"));
             Assert.Contains("Subject: [File Monitor Service] Warnings", warnings);
             Assert.Contains("3. WARN low memory\n", warnings);
+        }
+
+        [Fact]
+        public void LargeFilesAreReadWholeBlockAfterBlock()
+        {
+            WriteConfig(3600);
+            StringBuilder log = new StringBuilder(new string('я', 110000) + "\r\n");
+            StringBuilder input = new StringBuilder();
+            for (int i = 1; i <= 6000; i++)
+            {
+                log.Append("всё хорошо\r\nERROR " + i + "\r\n");
+                input.Append("строка " + i + "\n");
+            }
+            File.WriteAllText("app.log", log.ToString());
+            File.WriteAllText("in1.log", input.ToString());
+            File.WriteAllText("in2.log", new string('x', 110000) + "\nконец\n", Encoding.GetEncoding("windows-1251"));
+            int seen = smtp.Messages.Length;
+
+            StartAndStop();
+
+            string errors = smtp.WaitFor(seen, 3).Single(m => m.Contains("To: ops@localhost"));
+            Assert.Contains("\n1. ERROR 1\n", errors);
+            Assert.Contains("\n6000. ERROR 6000\n", errors);
+            Assert.DoesNotContain("6001.", errors);
+            Assert.Equal(input + new string('x', 110000) + "\nконец\n", File.ReadAllText("all.log"));
         }
 
         [Fact]
@@ -122,6 +151,29 @@ namespace Tests
             Assert.Contains("1. ERROR new\n", errors);
             Assert.DoesNotContain("ERROR old", errors);
             Assert.Equal("old line\nnew line\n", File.ReadAllText("all.log"));
+        }
+
+        [Fact]
+        public void MatchesThatFailToBeMailedAreMailedOnTheNextTick()
+        {
+            WriteConfig(1);
+            File.WriteAllText("app.log", "ERROR disk full\r\n");
+            smtp.Stop();
+            int seen = smtp.Messages.Length;
+            FileMonitorService service = new FileMonitorService();
+            try
+            {
+                service.StartService();
+                Thread.Sleep(1500);
+            }
+            finally
+            {
+                smtp.Start();
+            }
+            string[] mails = smtp.WaitFor(seen, 1);
+            service.Stop();
+
+            Assert.Contains("1. ERROR disk full\n", mails.Single(m => m.Contains("To: ops@localhost")));
         }
 
         [Fact]

@@ -51,10 +51,15 @@ namespace Tests
     public sealed class SmtpSink : IDisposable
     {
         private const string Separator = "---------- MESSAGE FOLLOWS ----------";
-        private readonly Process server;
+        private Process server;
         private readonly StringBuilder output = new StringBuilder();
 
         public SmtpSink()
+        {
+            Start();
+        }
+
+        public void Start()
         {
             int port = new SmtpClient().Port;
             ProcessStartInfo info = new ProcessStartInfo("/usr/bin/python3", "-u -m aiosmtpd -n -l 127.0.0.1:" + port);
@@ -93,9 +98,15 @@ namespace Tests
             return Messages.Skip(skip).ToArray();
         }
 
-        public void Dispose()
+        public void Stop()
         {
             server.Kill();
+            server.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Stop();
         }
     }
 }

@@ -587,11 +587,14 @@ namespace Configurator
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.btnApply.Enabled = false;
+                MessageBox.Show("Config.xml can not be read: " + ex.Message, this.Text);
             }
 
-            // Any read or parse failure leaves the new, empty Config in place.
+            // A read or parse failure leaves the new, empty Config in place, and Apply off so
+            // that the file is not overwritten.
             return oConfig;
         }
 

@@ -381,9 +381,9 @@ namespace Configurator
         }
 
         /// <summary>
-        /// Reads Config.xml from the current working directory, not the program folder. Any read or
-        /// parse error is swallowed and an empty Config is returned, so a corrupt file loads as no
-        /// watched files.
+        /// Reads Config.xml from the current working directory, not the program folder. A read or
+        /// parse error is shown and an empty Config is returned, with Apply turned off so that the
+        /// file is not overwritten.
         /// </summary>
         private Config LoadConfig()
         {
@@ -400,9 +400,10 @@ namespace Configurator
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                btnApply.Enabled = false;
+                MessageBox.Show("Config.xml can not be read: " + ex.Message, Text);
             }
             return oConfig;
         }

@@ -222,12 +222,20 @@ namespace FileMonitor
 					vSearchString = ListFile.ViewedFile[i].SearchStrings[j];
 					if (!String.IsNullOrEmpty(vSearchString.FoundStrings)) 
 					{
+						string vFoundStrings = vSearchString.FoundStrings;
 						try 
 						{
-							// SendMessage catches its own exceptions, so a failed send is still
-							// logged here as "message sent".
-							SendMessage(vSearchString.Subject, vSearchString.EmailTo, message + vSearchString.GetMessage(), vSearchString.EmailBCC, vSearchString.EmailCC);
-							FileMonitorService.WriteLog(ListFile.ViewedFile[i].PathToFile + " message sent.");
+							// SendMessage catches its own exceptions and returns false; the matches
+							// that GetMessage cleared are then put back for the next send.
+							if (SendMessage(vSearchString.Subject, vSearchString.EmailTo, message + vSearchString.GetMessage(), vSearchString.EmailBCC, vSearchString.EmailCC))
+							{
+								FileMonitorService.WriteLog(ListFile.ViewedFile[i].PathToFile + " message sent.");
+							}
+							else
+							{
+								vSearchString.FoundStrings = vFoundStrings + vSearchString.FoundStrings;
+								FileMonitorService.WriteLog(ListFile.ViewedFile[i].PathToFile + " message not sent.");
+							}
 						}
 						catch
 						{
@@ -293,30 +301,32 @@ namespace FileMonitor
         /// BCC and CC are added as given; an address collection Add takes a comma-separated list,
         /// so several recipients can be named.
         /// </summary>
-        private void SendMessage(string SubjectMail, string AddresseeMail, string Message, string BCCMail = "", string CCMail = "")
+        private bool SendMessage(string SubjectMail, string AddresseeMail, string Message, string BCCMail = "", string CCMail = "")
         {
 			try
 			{
-				MailMessage vMailMessage = new MailMessage();
 				// SMTP host and credentials come from the application configuration file, because
 				// the client is created without arguments.
-				SmtpClient client = new SmtpClient();
-				
-				vMailMessage.To.Add(new MailAddress(AddresseeMail));
-				
-				if (!String.IsNullOrEmpty(BCCMail)) { vMailMessage.Bcc.Add(BCCMail);	}
+				using (MailMessage vMailMessage = new MailMessage())
+				using (SmtpClient client = new SmtpClient())
+				{
+					vMailMessage.To.Add(new MailAddress(AddresseeMail));
+					
+					if (!String.IsNullOrEmpty(BCCMail)) { vMailMessage.Bcc.Add(BCCMail);	}
 
-				if (!String.IsNullOrEmpty(CCMail)) { vMailMessage.CC.Add(CCMail);	}
-				
-				vMailMessage.Subject = "[File Monitor Service] " + SubjectMail;
-				vMailMessage.Body = Message;
-				
-				client.Send( vMailMessage );
-				vMailMessage.Dispose();
+					if (!String.IsNullOrEmpty(CCMail)) { vMailMessage.CC.Add(CCMail);	}
+					
+					vMailMessage.Subject = "[File Monitor Service] " + SubjectMail;
+					vMailMessage.Body = Message;
+					
+					client.Send( vMailMessage );
+				}
+				return true;
 			}
 			catch(Exception ex)
 			{
 				FileMonitorService.WriteLog( "Error sending message " + ex.Message );
+				return false;
 			}
         }
     }

@@ -86,11 +86,16 @@ namespace FileMonitor
 
 		protected override void OnStop()
         {
-			if (Settings != null)
+			// Stops the ticks and waits for a running one, so the last send and save run alone.
+			TimeIntervalBeetwenSendingMessage.Stop();
+			lock (Locker)
 			{
-				Settings.SendMessage();
-				Settings.SendAdminMail("Service stopped", "Service stopped\n");
-				Settings.SaveOffset();
+				if (Settings != null)
+				{
+					Settings.SendMessage();
+					Settings.SendAdminMail("Service stopped", "Service stopped\n");
+					Settings.SaveOffset();
+				}
 			}
 			WriteLog("Service stopped");
         }

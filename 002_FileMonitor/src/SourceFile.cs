@@ -147,11 +147,11 @@ namespace FileMonitor
 					{
 						// FileShare.ReadWrite lets other processes keep the output file open while
 						// it is appended to.
-						FileStream WriteStream = File.Open(OutputFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-						StreamWriter Writer = new StreamWriter(WriteStream);
-						Writer.Write(NewMessage);
-						Writer.Close();
-						WriteStream.Close();
+						using (FileStream WriteStream = File.Open(OutputFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+						using (StreamWriter Writer = new StreamWriter(WriteStream))
+						{
+							Writer.Write(NewMessage);
+						}
 					}
 				}
 				catch (Exception ex)
@@ -168,12 +168,13 @@ namespace FileMonitor
 			long index = OffsetFile;
 			char[] Buffer = new char[SizeReadBlock];
 			string Message = string.Empty;
+			FileStream Stream = null;
 
 			try
 			{
 				// FileShare.ReadWrite lets the program writing the log keep it open while it is
 				// read.
-				FileStream Stream = File.Open(PathToFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+				Stream = File.Open(PathToFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 				if (index == Stream.Length)
 				{
 					Stream.Close();
@@ -186,6 +187,7 @@ namespace FileMonitor
 					index = 0;
 
 				Stream.Seek(index, SeekOrigin.Begin);
+				long Start = index;
 
 				StreamReader Reader = new StreamReader(Stream, this.CurrentEncoding);
 				Count = Reader.ReadBlock(Buffer, 0, SizeReadBlock);
@@ -197,15 +199,17 @@ namespace FileMonitor
 					Message = new string(Buffer.Take(Count).ToArray());
 
 					// When the read stopped before end of file, text after the last '\n' is
-					// dropped and the offset is moved back so it is read again next time; with
-					// Count 100 and the last '\n' at 90 the offset moves back 10.
-					if (index != Stream.Length)
+					// dropped, and the offset is set to the byte that follows the text kept, so
+					// the rest is read again next time. The reader buffers ahead, so its stream
+					// position is not used for this. A block without '\n' is kept whole.
+					if (!Reader.EndOfStream)
 					{
 						int Pos = Message.LastIndexOf('\n');
 
-						Message = Message.Substring(0, Pos);
+						if (Pos != -1)
+							Message = Message.Substring(0, Pos);
 
-						index -= (Count - Pos);
+						index = Start + Reader.CurrentEncoding.GetByteCount(Message);
 					}
 				}
 
@@ -220,6 +224,8 @@ namespace FileMonitor
 			}
 			catch (Exception)
 			{
+				if (Stream != null)
+					Stream.Close();
 				FileMonitorService.WriteLog("Error reading file: " + PathToFile);
 				ServiceMessage += "Error reading file" + PathToFile + " .\n";
 				return string.Empty;

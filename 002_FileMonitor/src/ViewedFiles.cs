@@ -142,12 +142,13 @@ namespace FileMonitor
 			int numberByteRead = 0;
 			char[] data = new char[SizeReadBlock];
 			string resultStr = string.Empty;
+			FileStream fileStream = null;
 			
 			try
 			{
-				FileStream fileStream = File.Open( PathToFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
+				fileStream = File.Open( PathToFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
 				
-				if (OffsetFileAfterReading == fileStream.Length) { return string.Empty; }
+				if (OffsetFileAfterReading == fileStream.Length) { fileStream.Close(); return string.Empty; }
 				
 				// A file shorter than the saved position has been truncated or replaced, so
 				// reading starts over from the beginning.
@@ -159,12 +160,14 @@ namespace FileMonitor
 	            if (OffsetFileAfterReading < 0) { OffsetFileAfterReading = 0; }
 				
 				fileStream.Seek(OffsetFileAfterReading, SeekOrigin.Begin);
+				long startPosition = OffsetFileAfterReading;
 				StreamReader streamReader = new StreamReader(fileStream, CurrentEncoding);
 				
 				numberByteRead = streamReader.ReadBlock(data, 0, SizeReadBlock);
 				
 				// Position belongs to the underlying stream, which StreamReader has buffered
-				// ahead, so it can be past the last character returned.
+				// ahead, so it can be past the last character returned; it is kept only when
+				// everything up to the end of the file was returned.
 				OffsetFileAfterReading = streamReader.BaseStream.Position;
 				
 				if (numberByteRead != 0)
@@ -172,13 +175,14 @@ namespace FileMonitor
 					resultStr = new String(data.Take(numberByteRead).ToArray());
 					
                 	// Unless the end of the file was reached, the trailing partial line is dropped
-                	// and the position is moved back so that line is read again next time.
-                	if (OffsetFileAfterReading != fileStream.Length)
+                	// and the position is set to the byte after the text kept, so that line is read
+                	// again next time. A block without a line end is kept whole.
+                	if (!streamReader.EndOfStream)
                 	{
 						int lastIndexOfEndLine = resultStr.LastIndexOf('\n');
 						
-                        resultStr = resultStr.Substring(0, lastIndexOfEndLine);
-                        OffsetFileAfterReading -= numberByteRead - lastIndexOfEndLine;
+                        if (lastIndexOfEndLine != -1) { resultStr = resultStr.Substring(0, lastIndexOfEndLine); }
+                        OffsetFileAfterReading = startPosition + streamReader.CurrentEncoding.GetByteCount(resultStr);
                     }
 				}
                                 
@@ -189,6 +193,7 @@ namespace FileMonitor
 			}
 			catch (Exception)
 			{
+				if (fileStream != null) { fileStream.Close(); }
 				FileMonitorService.WriteLog ("Error reading file: " + PathToFile);
 				ServiceMessage += "Error reading file.\n";
 			}
